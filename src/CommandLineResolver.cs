@@ -144,7 +144,7 @@ internal class CommandLineResolver : IParametricResolver
                     options.SmartCardPIN = null;
                 }
 
-                result.SetOptions(options);
+                result.SetOptions(options, logger);
                 result.ExitCode = parametricPipeline.Invoke(result);
             }
         }
