@@ -31,9 +31,10 @@ public class CommandLineTests
     public void FileOptionsComeBeforeTheCommandLine()
     {
         using var client = new Client();
-        var file = client.Write("args.txt", "-desktopName \"Win11 Desktop\"\n-supportText \"C:\\support file.txt\"");
+        // Quotes group words, and of 2n backslashes before a quote n stay.
+        var file = client.Write("args.txt", "-desktopName \"Win11 Desktop\"\n" + @"-supportText ""C:\sup port\\"" ");
         client.Start("-file", file, "-serverURL", "s.example.com", "-userName", "u");
-        Assert.Equal("C:\\support file.txt", client.Program.SupportInformation.SupportTextFile);
+        Assert.Equal(@"C:\sup port\", client.Program.SupportInformation.SupportTextFile);
         Assert.Contains("s.example.com: launch Win11 Desktop", client.Output);
         // A missing or empty file ends the start.
         Assert.Equal(ExitCode.Prohibited, client.Start("-file", Path.Combine(client.Home, "none.txt")).ExitCode);
