@@ -21,18 +21,3 @@ public class SavedServer
     public bool IsSecondaryUri(Uri uri) => SecondaryUris.Any(s => Uri.Compare(s.BuildHttpsUri(), uri,
         UriComponents.Host | UriComponents.Port, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) == 0);
 }
-
-public interface IParametricPreference
-{
-    bool? InstallShortcutsThenQuit { get; }
-    bool? LoginAsCurrentUser { get; }
-    string UserName { get; }
-    string SmartCardPIN { get; }
-    string SAMLart { get; }
-    string UnauthenticatedAccessAccount { get; }
-    string Protocol { get; }
-    DesktopLayout? DesktopLayout { get; }
-    string DesktopSize { get; }
-    bool? AutoConnectUsbOnStartup { get; }
-    bool? AutoConnectUsbOnInsert { get; }
-}
