@@ -30,8 +30,10 @@ public class Program : IDisposable
         var localizer = new ResourceManagerStringLocalizer(
             new ResourceManager("EvteTo.Horizon.Client.Resources.Strings", typeof(Program).Assembly),
             typeof(Program).Assembly, "EvteTo.Horizon.Client.Resources.Strings", new ResourceNamesCache(), App.GetLogger<ResourceManagerStringLocalizer>());
-        Pipeline = new CommandLineParametricPipeline(App, EventAggregator, new ClientService(), ServerService, new MonitorService(), ProcessIdentity, localizer, SupportInformation);
-        Resolver = new CommandLineResolver(App, EventAggregator, new ClientService(), ServerService, new MonitorService(), ProcessIdentity, localizer, SupportInformation, Pipeline);
+        var clientService = new ClientService();
+        var monitorService = new MonitorService();
+        Pipeline = new CommandLineParametricPipeline(App, EventAggregator, clientService, ServerService, monitorService, ProcessIdentity, localizer, SupportInformation);
+        Resolver = new CommandLineResolver(App, EventAggregator, clientService, ServerService, monitorService, ProcessIdentity, localizer, SupportInformation, Pipeline);
         EventAggregator.GetEvent<ShutdownEvent>().Subscribe(App.Quit);
     }
 
