@@ -4,9 +4,11 @@ using System.IO;
 using Microsoft.Extensions.Logging;
 using Prism.Events;
 using EvteTo.Horizon.Client.Contracts;
+using EvteTo.Horizon.Client.Contracts.Preferences;
 using EvteTo.Horizon.Client.Events;
 using EvteTo.Horizon.Client.Infra;
 using EvteTo.Horizon.Client.Models.Requests;
+using EvteTo.Horizon.Client.Parametric;
 
 namespace EvteTo.Horizon.Client.Services;
 
@@ -21,11 +23,13 @@ public class ServerService : IServerService
     private readonly Dictionary<string, IServer> servers = new(StringComparer.OrdinalIgnoreCase);
     private readonly List<IEntitlementAction> pending = new();
     private readonly IEventAggregator eventAggregator;
+    private readonly IGroupPolicies groupPolicies;
     private readonly ILogger logger;
 
     public ServerService(IApplication app, IEventAggregator eventAggregator)
     {
         this.eventAggregator = eventAggregator;
+        this.groupPolicies = app.Policies;
         this.logger = app.GetLogger<ServerService>();
     }
 
@@ -45,8 +49,23 @@ public class ServerService : IServerService
         return server;
     }
 
+    /// <summary>
+    /// Logs in with the logon the handlers accepted: each value from group policy when it is set,
+    /// else from the command line, and an unauthenticated-access account only when that access is
+    /// enabled.
+    /// </summary>
     public void RequestConnect(ServerConnectRequest request)
     {
+        if (request.ParametricPreference is ParametricPreference preference)
+        {
+            preference.LoginAsCurrentUser = groupPolicies.LogInAsCurrentUser ?? preference.LoginAsCurrentUser;
+            preference.UserName = groupPolicies.UserName ?? preference.UserName;
+            preference.UnauthenticatedAccessEnabled = groupPolicies.UnauthenticatedAccessEnabled ?? preference.UnauthenticatedAccessEnabled;
+            preference.UnauthenticatedAccessAccount = preference.UnauthenticatedAccessEnabled == true
+                ? groupPolicies.UnauthenticatedAccessAccount ?? preference.UnauthenticatedAccessAccount
+                : null;
+        }
+
         bool loggedIn = request.Execute();
         if (loggedIn)
         {

@@ -33,6 +33,22 @@ public class ServerTests
     }
 
     [Fact]
+    public void LogsInWithThePolicysLogon()
+    {
+        using (var client = new Client("{\"UnauthenticatedAccessEnabled\":true,\"UnauthenticatedAccessAccount\":\"guest\"}"))
+        {
+            client.Start("-nonInteractive", "-serverURL", "s.example.com", "-appName", "Calculator");
+            Assert.Contains("s.example.com: login guest\ns.example.com: launch Calculator", client.Output);
+        }
+
+        using (var client = new Client())
+        {
+            client.Start("-serverURL", "s.example.com", "-unauthenticatedAccessAccount", "guest", "-appName", "Calculator");
+            Assert.Contains("s.example.com: login refused", client.Output);
+        }
+    }
+
+    [Fact]
     public void PipelineRunsEntitlementActions()
     {
         using var client = new Client();
