@@ -75,7 +75,7 @@ namespace EvteTo.Horizon.Client.Parametric.Handlers
                     new ServerConnectRequest(server, serverService)
                     {
                         EntitlementAction = request,
-                        ParametricPreference = (IParametricPreference)options.Copy()
+                        ParametricPreference = options.Copy()
                     });
             }
             else
