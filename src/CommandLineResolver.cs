@@ -68,9 +68,8 @@ internal class CommandLineResolver : IParametricResolver
 
         // Only an explicit false from policy hides credential options; a null policy value leaves
         // them visible.
-        bool credOption = groupPolicies.AllowCmdLineCredentials is var flag && flag.HasValue && flag.Value == false;
-        var t = typeof(T);
-        foreach (var p in t.GetProperties())
+        bool credOption = groupPolicies.AllowCmdLineCredentials == false;
+        foreach (var p in typeof(T).GetProperties())
         {
             var attribute = p.GetCustomAttribute<CliOptionAttribute>();
             if (attribute != null)
@@ -138,7 +137,7 @@ internal class CommandLineResolver : IParametricResolver
 
                 // Credentials are dropped when policy forbids them on the command line, even
                 // though the options still parse.
-                if (groupPolicies.AllowCmdLineCredentials is var flag && flag.HasValue && flag.Value == false)
+                if (groupPolicies.AllowCmdLineCredentials == false)
                 {
                     options.Password = null;
                     options.SmartCardPIN = null;
