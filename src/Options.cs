@@ -205,8 +205,7 @@ public class Options
                 if (val != null)
                 {
                     // Empty collections are skipped, so an empty FilePaths list is not logged.
-                    if (val is System.Collections.IEnumerable && (val as System.Collections.IEnumerable)?.Cast<object>()
-                    is IEnumerable<object> e && !e.Any())
+                    if (val is System.Collections.IEnumerable e && !e.Cast<object>().Any())
                     {
                         continue;
                     }
