@@ -31,10 +31,10 @@ namespace EvteTo.Horizon.Client.Parametric.Handlers
         /// </summary>
         private protected override ExitCode? Handle(ParametricPreference options)
         {
-            var r = BuildServerUri(options, out var serverUri);
-            if (r.HasValue)
+            var exitCode = BuildServerUri(options, out var serverUri);
+            if (exitCode.HasValue)
             {
-                return r;
+                return exitCode;
             }
 
             var request = CreateEntitlementAction(options);
